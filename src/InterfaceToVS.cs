@@ -11,7 +11,7 @@ namespace ZalnoRia.CPROVER_Plugin
     using Microsoft.VisualStudio.CommandBars;
     using Microsoft.VisualStudio.Shell;
     using Microsoft.VisualStudio.Shell.Interop;
-    using MyUtil;
+    using static MyUtil;
     using ZalnoRia.CPROVER_Plugin.Properties;
     using stdole;
 
@@ -515,7 +515,7 @@ namespace ZalnoRia.CPROVER_Plugin
                 return;
             }
             // Open the file to display
-            DTE.ItemOperations.OpenFile(file, Constants.vsViewKindPrimary);
+            DTE.ItemOperations.OpenFile(file, EnvDTE.Constants.vsViewKindPrimary);
             DTE.StatusBar.Clear();
             // Select the line to display
             TextDocument doc = DTE.ActiveDocument.Object(null) as TextDocument;

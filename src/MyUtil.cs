@@ -43,8 +43,10 @@ namespace ZalnoRia.CPROVER_Plugin
             string subKeyName = string.Format("SOFTWARE\\Microsoft\\VisualStudio\\{0}\\Setup\\VS", vs_ver);
             Microsoft.Win32.RegistryKey rkVS
                 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subKeyName);
-            // OpenSubKey returns null when the key is missing, and the next call then throws
-            // NullReferenceException.
+            // Visual Studio 2017 and later have no such key: the install folder is then two
+            // folders above devenv.exe (...\Common7\IDE\devenv.exe), ending in a backslash.
+            if (rkVS == null)
+                return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(InterfaceToVS.DTE.FullName), "..\\..\\"));
             string install_dir = rkVS.GetValue("ProductDir").ToString();
             rkVS.Close();
             return install_dir;

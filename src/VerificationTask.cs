@@ -190,11 +190,9 @@ namespace ZalnoRia.CPROVER_Plugin
                     {
                         options = options + " --function " + proc_name;
                     }
-                    // For satabs, --function is added again here, so a non-empty proc_name appears
-                    // twice and an empty one gives a bare --function.
                     if (MyDataBase.selected_checker == MyDataBase.satabs_name)
                     {
-                        options = options + " --function " + proc_name + " --modelchecker " + MyDataBase.selected_model_chcker;
+                        options = options + " --modelchecker " + MyDataBase.selected_model_chcker;
                     }
                 }
 
@@ -339,7 +337,7 @@ namespace ZalnoRia.CPROVER_Plugin
                     }
                     if (MyDataBase.selected_checker == MyDataBase.satabs_name)
                     {
-                        options = options + " --function " + proc_name + " --modelchecker " + MyDataBase.selected_model_chcker;
+                        options = options + " --modelchecker " + MyDataBase.selected_model_chcker;
                     }
                 }
 
@@ -465,7 +463,7 @@ namespace ZalnoRia.CPROVER_Plugin
                     }
                     if (MyDataBase.selected_checker == MyDataBase.satabs_name)
                     {
-                        options = options + " --function " + proc_name + " --modelchecker " + MyDataBase.selected_model_chcker;
+                        options = options + " --modelchecker " + MyDataBase.selected_model_chcker;
                     }
                 }
 

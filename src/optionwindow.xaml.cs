@@ -244,6 +244,11 @@ namespace ZalnoRia.CPROVER_Plugin
                 MyDataBase.hw_cbmc_exec = HENV_HW_CBMC_TBOX.Text;
             }
 
+            if (ENV_SATABS_TBOX.Text != "")
+            {
+                MyDataBase.satabs_exec = ENV_SATABS_TBOX.Text;
+            }
+
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
