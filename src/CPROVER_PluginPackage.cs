@@ -40,18 +40,17 @@ namespace ZalnoRia.CPROVER_Plugin
                 AddCommand(mcs, PkgCmdIDList.cmdidVerifyAllClaims, VerifyAllClaimsCallback);
                 AddCommand(mcs, PkgCmdIDList.cmdidAbort, (s, e) => VerificationTask.KillToolProcess());
                 AddCommand(mcs, PkgCmdIDList.cmdidOptions, OptionsCallback);
-
-                CommandID genTestID = new CommandID(GuidList.guidCPROVER_PluginCmdSet, (int)PkgCmdIDList.cmdidGenerateTest);
-                OleMenuCommand genTest = new OleMenuCommand((s, e) => MyUtil.GenerateTestFromTrace(), genTestID);
-                genTest.BeforeQueryStatus += InterfaceToVS.OnBeforeQueryStatus;
-                mcs.AddCommand(genTest);
+                AddCommand(mcs, PkgCmdIDList.cmdidGenerateTest, (s, e) => MyUtil.GenerateTestFromTrace())
+                    .BeforeQueryStatus += InterfaceToVS.OnBeforeQueryStatus;
             }
         }
 
-        private static void AddCommand(OleMenuCommandService mcs, uint cmdid, EventHandler handler)
+        private static OleMenuCommand AddCommand(OleMenuCommandService mcs, uint cmdid, EventHandler handler)
         {
             CommandID menuCommandID = new CommandID(GuidList.guidCPROVER_PluginCmdSet, (int)cmdid);
-            mcs.AddCommand(new MenuCommand(handler, menuCommandID));
+            OleMenuCommand menuItem = new OleMenuCommand(handler, menuCommandID);
+            mcs.AddCommand(menuItem);
+            return menuItem;
         }
 
         private void VerifyAllClaimsCallback(object sender, EventArgs e)
