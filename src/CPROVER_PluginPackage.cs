@@ -38,7 +38,7 @@ namespace ZalnoRia.CPROVER_Plugin
                 AddCommand(mcs, PkgCmdIDList.cmdidVerifyFunction, (s, e) => VerificationSession.VerifyFunction());
                 AddCommand(mcs, PkgCmdIDList.cmdidVerifySelectedFunction, (s, e) => VerificationSession.VerifyThisFunction());
                 AddCommand(mcs, PkgCmdIDList.cmdidVerifyAllClaims, VerifyAllClaimsCallback);
-                AddCommand(mcs, PkgCmdIDList.cmdidAbort, (s, e) => VerificationTask.KillToolProcess());
+                AddCommand(mcs, PkgCmdIDList.cmdidAbort, AbortCallback);
                 AddCommand(mcs, PkgCmdIDList.cmdidOptions, OptionsCallback);
                 AddCommand(mcs, PkgCmdIDList.cmdidGenerateTest, (s, e) => MyUtil.GenerateTestFromTrace())
                     .BeforeQueryStatus += InterfaceToVS.OnBeforeQueryStatus;
@@ -58,8 +58,16 @@ namespace ZalnoRia.CPROVER_Plugin
             InterfaceToVS.ActivateBackGroundVerificationStatus();
             MyDataBase.VerificationActive = true;
             VerificationSession.VerifyAllClaims();
+            InterfaceToVS.DisplayListClaimsInClaimDisplay();
             MyDataBase.VerificationActive = false;
             InterfaceToVS.DeactivateBackGroundVerificationStatus();
+        }
+
+        // Stops the running checker and, during Verify All Claims, the batch after that claim.
+        private void AbortCallback(object sender, EventArgs e)
+        {
+            MyDataBase.KeepVerifyingClaims = false;
+            VerificationTask.KillToolProcess();
         }
 
         private void OptionsCallback(object sender, EventArgs e)

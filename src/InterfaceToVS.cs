@@ -338,9 +338,14 @@ namespace ZalnoRia.CPROVER_Plugin
         {
             int unic_id = 0;
             Claim claim = null;
-            // A null code or the reserved claim code uses instance 0 and gets a caption without
-            // claim details. Any other code must be in ClaimCodeToClaim, or the indexer throws.
-            if (claim_code != null && claim_code != "CPROVER_RESERVED_CLAIM")
+            // A null code uses instance 0; the reserved claim code gets the same number as its
+            // Trace Viewer. Both get a caption without claim details. Any other code must be in
+            // ClaimCodeToClaim, or the indexer throws.
+            if (claim_code == "CPROVER_RESERVED_CLAIM")
+            {
+                unic_id = MyDataBase.GetUniqueNumForClaimId("CPROVER_RESERVED_CLAIM");
+            }
+            else if (claim_code != null)
             {
                 claim = MyDataBase.ClaimCodeToClaim[claim_code];
                 unic_id = MyDataBase.GetUniqueNumForClaimId(claim.Id);

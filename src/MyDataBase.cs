@@ -148,7 +148,7 @@ namespace ZalnoRia.CPROVER_Plugin {
         public static void InvalidateClaims() {
             foreach (var claimCode in new List<string>(ClaimCodeToVerifResult.Keys))
             {
-                ClaimCodeToVerifResult[claimCode] = 0;
+                ClaimCodeToVerifResult.Remove(claimCode);
                 if (ClaimCodeToClaim.ContainsKey(claimCode))
                 {
                     Claim c = ClaimCodeToClaim[claimCode];

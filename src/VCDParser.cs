@@ -318,7 +318,9 @@ namespace ZalnoRia.CPROVER_Plugin
                                 }
                                 continue;
                             }
-                            if (token[0] == '#') //time stamp update
+                            // '#' followed by a number is a time stamp; '#' alone or with
+                            // other characters is an id.
+                            if (token[0] == '#' && MyUtil.isInteger(token.Substring(1))) //time stamp update
                             {
                                 Tuple<string, string, int> new_token = new Tuple<string, string, int>("time_stamp", "", Convert.ToInt32(token.Substring(1, token.Length - 1)));
                                 token_list.Add(new_token);

@@ -423,6 +423,8 @@ namespace ZalnoRia.CPROVER_Plugin
            
             String script = GenerateDefaultScript(file);
             CreateScriptFile(script_name, script);
+            // Recorded so that DeleteTempFiles removes it when the session ends.
+            MyDataBase.tcl_script = script_name;
             LaunchGTKWave("--script=" + script_name);
         }
 
@@ -448,8 +450,8 @@ namespace ZalnoRia.CPROVER_Plugin
         /// <summary>
         /// An existing file is never overwritten. The first script written under this name is
         /// reused for every later trace, so a changed dump-file path in a new script is not applied
-        /// while the old file remains. The file name is relative, so it resolves against the
-        /// process's current directory.
+        /// while the old file remains; DisplayDumFileInGTKWave has it deleted when the session
+        /// ends. The file name is relative, so it resolves against the process's current directory.
         /// </summary>
         public static void CreateScriptFile(string filename, String tobewritten)
         {

@@ -8,7 +8,8 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
         const string Header =
             "$scope module top $end\n" +
             "$var wire 1 ! clk $end\n" +
-            "$var wire 2 % data $end\n" +
+            "$var wire 1 \" en $end\n" +
+            "$var wire 2 # data $end\n" +
             "$upscope $end\n" +
             "$enddefinitions $end\n";
 
@@ -26,13 +27,14 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
         [Fact]
         public void DumpGivesEachSignalPartItsValueAtEachTime()
         {
-            VCDParser parser = Parse("#0\n0!\nb10 %\n#5\n1!\nb01 %\n");
+            VCDParser parser = Parse("#0\n0!\n1\"\nb10 #\n#5\n1!\nb01 #\n");
 
-            Assert.Equal(new[] { "clk", "data::0", "data::1" }, parser.Flat_Signals.Keys);
+            Assert.Equal(new[] { "clk", "en", "data::0", "data::1" }, parser.Flat_Signals.Keys);
             Assert.Equal(5, parser.global_last_time_stamp);
             Signal clk = parser.Flat_Signals["clk"], bit0 = parser.Flat_Signals["data::0"], bit1 = parser.Flat_Signals["data::1"];
             Assert.Equal(0, clk.values[0]);
             Assert.Equal(1, clk.values[5]);
+            Assert.Equal(1, parser.Flat_Signals["en"].values[0]);
             Assert.Equal(1, bit0.values[0]);
             Assert.Equal(0, bit0.values[5]);
             Assert.Equal(0, bit1.values[0]);
@@ -42,7 +44,7 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
         [Fact]
         public void OneBitVectorGoesToTheSignalAndSeveralBitsToItsParts()
         {
-            VCDParser parser = Parse("#3\nb1 %\n#4\nb11 %\n");
+            VCDParser parser = Parse("#3\nb1 #\n#4\nb11 #\n");
 
             Signal data = parser.Signals["data"];
             Assert.Equal(1, data.values[3]);
@@ -55,7 +57,7 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
         [Fact]
         public void VectorNotStartingWithABitIsDropped()
         {
-            VCDParser parser = Parse("#2\nbx1 %\n1!\n");
+            VCDParser parser = Parse("#2\nbx1 #\n1!\n");
 
             Assert.False(parser.Signals["data"].signals[1].values.ContainsKey(2));
             Assert.Equal(1, parser.Signals["clk"].values[2]);

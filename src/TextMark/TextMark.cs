@@ -114,6 +114,7 @@ namespace TextMark
             {
                 MenuItem mi1 = new MenuItem();
                 mi1.Header = "Show error trace";
+                mi1.Click += new RoutedEventHandler(WhenShowErrorTrace);
                 MyContextMenu1.Items.Add(mi1);
             }
 
@@ -286,6 +287,26 @@ namespace TextMark
                     string full_claim = li.Statement + li.Line + li.File;
                     VerificationSession.VerifyThisClaim(full_claim);
                 }
+            }
+        }
+
+        /// <summary>
+        /// "Show error trace" shows the stored trace of every claim on the line of the underline
+        /// that the menu was opened on.
+        /// </summary>
+        private void WhenShowErrorTrace(object sender, RoutedEventArgs e)
+        {
+            MyImage source = MyContextMenu1.PlacementTarget as MyImage;
+
+            if (source == null)
+                return;
+            if (!LineToClaims.ContainsKey(source.line_num))
+                return;
+
+            foreach (var li in LineToClaims[source.line_num])
+            {
+                string full_claim = li.Statement + li.Line + li.File;
+                InterfaceToVS.DisplayOneClaimErrorTraceInOneTraceViewer(full_claim);
             }
         }
         #endregion
