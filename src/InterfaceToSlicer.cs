@@ -60,12 +60,14 @@ namespace ZalnoRia.CPROVER_Plugin
             StreamReader errreader = SlicerProcess.StandardError;
             StreamReader outreader = SlicerProcess.StandardOutput;
             
-            // Stdout is read fully before stderr. A slicer that fills the stderr pipe first would
-            // block this call.
+            // Stderr is read on another thread while stdout is read here, so a slicer that fills
+            // either pipe cannot block this call.
+            System.Threading.Tasks.Task<string> err_text = errreader.ReadToEndAsync();
             string tool_output = outreader.ReadToEnd();
-            string err_message = errreader.ReadToEnd();
+            string err_message = err_text.Result;
             
             SlicerProcess.WaitForExit();
+            SlicerProcess.Dispose();
 
          }
 
@@ -76,8 +78,11 @@ namespace ZalnoRia.CPROVER_Plugin
             // same path.
             OutputFile = Path.Combine(in_directory, Path.GetFileName(OutputFile));
 
+            // A file left from an earlier run is deleted, so a run that writes none is not
+            // parsed as if it had.
             if (File.Exists(OutputFile))
             {
+                File.Delete(OutputFile);
             }
 
         }
@@ -94,8 +99,7 @@ namespace ZalnoRia.CPROVER_Plugin
             GetOutputFile();
             LaunchSlicer();
 
-            // A file left from an earlier run in the same directory would still be parsed here,
-            // because nothing deletes it before the launch.
+            // GetOutputFile deleted any earlier file, so only this run's output is parsed.
             if (!File.Exists(OutputFile))
                 return LinesInSlice;
 

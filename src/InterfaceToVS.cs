@@ -40,10 +40,11 @@ namespace ZalnoRia.CPROVER_Plugin
 
         public static string GetSelectedId()
         {
-            // With no document open this gives an empty string. Otherwise it gives the selected
-            // text, which is empty when nothing is selected.
+            // With no document open, or one that is not a text editor, this gives an empty string.
+            // Otherwise it gives the selected text, which is empty when nothing is selected.
             if (DTE.ActiveDocument == null) return "";
             TextSelection ts = DTE.ActiveDocument.Selection as TextSelection;
+            if (ts == null) return "";
             return ts.Text;
         }
 
@@ -152,8 +153,9 @@ namespace ZalnoRia.CPROVER_Plugin
         public static void DisplayListErrInErrList(List<Statement> list_err)
         {
             MyDataBase.myerrorListProvider.Tasks.Clear();
-            // The tasks are cleared first, and then a new provider takes the shared field, so
-            // every task below goes into the new provider.
+            // The tasks are cleared first and the old provider is disposed, and then a new
+            // provider takes the shared field, so every task below goes into the new provider.
+            MyDataBase.myerrorListProvider.Dispose();
             MyDataBase.myerrorListProvider = new ErrorListProvider(CPROVER_Plugin_Package.THIS_Package);
             foreach (Statement stmt in list_err)
             {
@@ -467,6 +469,8 @@ namespace ZalnoRia.CPROVER_Plugin
             }
             IVsWindowFrame windowFrame = (IVsWindowFrame)window.Frame;
             var viewer = (TraceViewerControl)window.Content;
+            // A bound trace is unbound first; the items cannot be cleared while ItemsSource is set.
+            viewer.StmtGrid.ItemsSource = null;
             viewer.StmtGrid.Items.Clear();
         }
 
@@ -716,6 +720,8 @@ namespace ZalnoRia.CPROVER_Plugin
             IPictureDisp ipic = null;
             Bitmap image = Resources.VerifActive;
             ipic = AxHostConverter.ImageToPictureDisp(image);
+            // The picture holds its own copy of the bitmap, so this one is released.
+            image.Dispose();
             // CommandBar pictures must be OLE pictures, so the bitmap is converted first.
             button.Picture = ((StdPicture)ipic);
         }
@@ -734,6 +740,7 @@ namespace ZalnoRia.CPROVER_Plugin
             IPictureDisp ipic = null;
             Bitmap image = Resources.VerifInactive;
             ipic = AxHostConverter.ImageToPictureDisp(image);
+            image.Dispose();
             button.Picture = ((StdPicture)ipic);
         }
 

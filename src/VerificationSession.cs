@@ -26,6 +26,12 @@ namespace ZalnoRia.CPROVER_Plugin
     public static class VerificationSession
     {
         public static string last_verified_function = null;
+        /// <summary>
+        /// File and function of the last claim listing. The claim numbers belong to that listing,
+        /// so single claims are checked against these, whatever was verified since.
+        /// </summary>
+        public static string listed_claims_file = "";
+        public static string listed_claims_function = null;
 
         public static void GenerateClaimsForThisFunction()
         {
@@ -55,6 +61,8 @@ namespace ZalnoRia.CPROVER_Plugin
                 System.Windows.Forms.MessageBox.Show(list_err_string, MyDataBase.error_message_header, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk);
                 return;
             }
+            listed_claims_file = MyDataBase.last_verified_file;
+            listed_claims_function = function;
             List<Claim> list_claim = MyUtil.ObtainClaimsFromXml(tool_xml_output);
             InterfaceToVS.DisplayListClaimsInClaimDisplay(list_claim);
         }
@@ -123,6 +131,8 @@ namespace ZalnoRia.CPROVER_Plugin
                 System.Windows.Forms.MessageBox.Show(list_err_string, MyDataBase.error_message_header, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk);
                 return;
             }
+            listed_claims_file = MyDataBase.last_verified_file;
+            listed_claims_function = function;
             List<Claim> list_claim = MyUtil.ObtainClaimsFromXml(tool_output);
             MyDataBase.ListClaims = list_claim;
             // With showindow false the claims are only stored in ListClaims, which VerifyAllClaims
@@ -161,6 +171,8 @@ namespace ZalnoRia.CPROVER_Plugin
                 System.Windows.Forms.MessageBox.Show(list_err_string, MyDataBase.error_message_header, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk);
                 return;
             }
+            listed_claims_file = MyDataBase.last_verified_file;
+            listed_claims_function = function;
             List<Claim> list_claim = MyUtil.ObtainClaimsFromXml(tool_output);
             MyDataBase.ListClaims = list_claim;
             return;
@@ -299,8 +311,8 @@ namespace ZalnoRia.CPROVER_Plugin
             // rebuilds the same key from an error-list task, so the order of the three parts must
             // stay the same in both places.
             string claim_code = claim.Statement + claim.Line + claim.File;
-            // Status -2 marks the claim as running before the checker starts; it stays -2 if the
-            // run returns 0.
+            // Status -2 marks the claim as running before the checker starts; a run that returns
+            // 0 (undecided, aborted or failed) sets it back to not yet validated.
             InterfaceToVS.SetClaimStatusInListClaims(claim, -2);
             int result = VerificationSession.VerifyThisClaimSilent(claim_code);
             if (result == -1)
@@ -322,6 +334,10 @@ namespace ZalnoRia.CPROVER_Plugin
             else if (result == 1)
             {
                 InterfaceToVS.SetClaimStatusInListClaims(claim, 1);
+            }
+            else
+            {
+                InterfaceToVS.SetClaimStatusInListClaims(claim, 0);
             }
         }
 
@@ -345,9 +361,8 @@ namespace ZalnoRia.CPROVER_Plugin
             VerificationTask task = new VerificationTask();
             string opt = " --claim " + claim_num + " --xml-ui " + InterfaceToVS.GetOptions();
             // Single claims are checked against the file and function of the last listing, not the
-            // active document, so the claim numbers stay valid even after the user switches editor
-            // windows.
-            task.LaunchTool(MyDataBase.selected_checker, MyDataBase.last_verified_file, VerificationSession.last_verified_function, opt, claim_code);
+            // active document or a later Verify Function, so the claim numbers stay valid.
+            task.LaunchTool(MyDataBase.selected_checker, listed_claims_file, listed_claims_function, opt, claim_code);
             if (VerificationTask.process_aborted == true) return 0;
             if (task.err_message != "")
             {
@@ -412,8 +427,7 @@ namespace ZalnoRia.CPROVER_Plugin
         }
         /// <summary>
         /// Same as VerifyThisClaim but it never opens the trace viewer or waveform display, so a
-        /// whole batch of claims can run without a window per failing claim. A result of 0 still
-        /// falls through to the trace step and returns -1.
+        /// whole batch of claims can run without a window per failing claim.
         /// </summary>
         public static int VerifyThisClaimSilent(string claim_code)
         {
@@ -425,7 +439,7 @@ namespace ZalnoRia.CPROVER_Plugin
             InitializeResultWindow();
             VerificationTask task = new VerificationTask();
             string opt = " --claim " + claim_num + " --xml-ui " + InterfaceToVS.GetOptions();
-            task.LaunchTool(MyDataBase.selected_checker, MyDataBase.last_verified_file, VerificationSession.last_verified_function, opt, claim_code);
+            task.LaunchTool(MyDataBase.selected_checker, listed_claims_file, listed_claims_function, opt, claim_code);
             if (VerificationTask.process_aborted == true) return 0;
             if (task.err_message != "")
             {
@@ -452,6 +466,11 @@ namespace ZalnoRia.CPROVER_Plugin
                 InterfaceToVS.BoundTraceViewerToSource(claim_code);
                 MyDataBase.ClaimCodeToVerifResult[claim_code] = 1;
                 return 1;
+            }
+            else if (result == 0)
+            {
+                // An undecided result is neither stored nor given a trace, as in VerifyThisClaim.
+                return 0;
             }
             else if (result == -1)
             {

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Windows.Threading;
 using System.Windows.Forms;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Resources;
 using System.IO;
 using System.Xml;
@@ -78,9 +79,9 @@ namespace ZalnoRia.CPROVER_Plugin
         }
 
         /// <summary>
-        /// Runs on a worker thread and starts the process prepared by LaunchTool. Reading stdout to
-        /// the end here keeps the redirected pipe drained, so the tool cannot block on a full
-        /// buffer while the UI thread waits.
+        /// Runs on a worker thread and starts the process prepared by LaunchTool. Stdout is read to
+        /// the end here while stderr is read on another thread into err_message, so neither
+        /// redirected pipe can fill up and block the tool while the UI thread waits.
         /// </summary>
         private void LaunchInThread()
         {
@@ -116,8 +117,10 @@ namespace ZalnoRia.CPROVER_Plugin
                 }
 
                 // Blocks until the tool closes stdout, which normally happens when it exits.
+                Task<string> err_text = MyDataBase.ClaimToToolProcess[vt_claim_code].StandardError.ReadToEndAsync();
                 StreamReader outreader = MyDataBase.ClaimToToolProcess[vt_claim_code].StandardOutput;
                 tool_output = outreader.ReadToEnd();
+                err_message = err_text.Result;
 
             }
             else
@@ -147,8 +150,10 @@ namespace ZalnoRia.CPROVER_Plugin
                     return;
                 }
 
+                Task<string> err_text = MyDataBase.ToolProcess.StandardError.ReadToEndAsync();
                 StreamReader outreader = MyDataBase.ToolProcess.StandardOutput;
                 tool_output = outreader.ReadToEnd();
+                err_message = err_text.Result;
 
             }
         }
@@ -249,9 +254,9 @@ namespace ZalnoRia.CPROVER_Plugin
                 InterfaceToVS.ClearVSOutputPane();
                 MyUtil.SetCILEnv();
 
+                Thread t = new Thread(LaunchInThread);
                 try
                 {
-                    Thread t = new Thread(LaunchInThread);
                     t.Start();
                 }
                 catch (Exception exc)
@@ -264,8 +269,9 @@ namespace ZalnoRia.CPROVER_Plugin
                 }
 
                 // Busy loop on the UI thread. DoEvents keeps the IDE repainting and lets the user
-                // abort, but the loop uses a full core until the process exits.
-                while (process_exited != true)
+                // abort, but the loop uses a full core until the process exits and the worker
+                // thread has stored its output and error text.
+                while (process_exited != true || t.IsAlive)
                 {
                     System.Windows.Forms.Application.DoEvents();
                 }
@@ -277,21 +283,10 @@ namespace ZalnoRia.CPROVER_Plugin
                 // XML for GetVerificationResult.
                 tool_output = tool_output.Replace("<></>", "");
 
-                // Stderr is read only after exit. A tool that fills the stderr pipe would block
-                // while stdout is still read.
-                StreamReader errreader = MyDataBase.ToolProcess.StandardError;
-                err_message = errreader.ReadToEnd();
-
                 MyDataBase.ToolProcess.Dispose();
                 MyDataBase.ToolProcess = null;
 
-                if ((err_message != "") && (err_message != null))
-                {
-                    System.Windows.Forms.MessageBox.Show(err_message,
-                            MyDataBase.error_message_header, MessageBoxButtons.OKCancel,
-                            MessageBoxIcon.Information);
-                }
-
+                // The error text is left in err_message for the caller, which shows it.
             }
         }
 
@@ -387,9 +382,9 @@ namespace ZalnoRia.CPROVER_Plugin
                 InterfaceToVS.ClearVSOutputPane();
                 MyUtil.SetCILEnv();
 
+                Thread t = new Thread(LaunchInThread);
                 try
                 {
-                    Thread t = new Thread(LaunchInThread);
                     t.Start();
                 }
                 catch (Exception exc)
@@ -401,7 +396,7 @@ namespace ZalnoRia.CPROVER_Plugin
                     return;
                 }
 
-                while (process_exited != true)
+                while (process_exited != true || t.IsAlive)
                 {
                     System.Windows.Forms.Application.DoEvents();
                 }
@@ -411,18 +406,8 @@ namespace ZalnoRia.CPROVER_Plugin
 
                 tool_output = tool_output.Replace("<></>", "");
 
-                StreamReader errreader = MyDataBase.ClaimToToolProcess[claim_code].StandardError;
-                err_message = errreader.ReadToEnd();
-
                 MyDataBase.ClaimToToolProcess[claim_code].Dispose();
                 MyDataBase.ClaimToToolProcess[claim_code] = null;
-
-                if ((err_message != "") && (err_message != null))
-                {
-                    System.Windows.Forms.MessageBox.Show(err_message,
-                         MyDataBase.error_message_header, MessageBoxButtons.OKCancel,
-                         MessageBoxIcon.Information);
-                }
             }
         }
 
@@ -477,8 +462,10 @@ namespace ZalnoRia.CPROVER_Plugin
                 // deleted after reading.
                 temporary_result_file = System.IO.Path.GetTempFileName();
 
-                MyDataBase.ToolProcess.StartInfo.Arguments = " /c " + toolpath +
-                    " " + cfiles + " " + options + " > " + temporary_result_file;
+                // The whole command is quoted once more, because cmd /c strips the outer pair of
+                // quotes when the command holds more than two.
+                MyDataBase.ToolProcess.StartInfo.Arguments = " /c \"" + MyDataBase.AddQuotes(toolpath) +
+                    " " + cfiles + " " + options + " > " + MyDataBase.AddQuotes(temporary_result_file) + "\"";
 
                 err_message = "";
 
@@ -503,8 +490,6 @@ namespace ZalnoRia.CPROVER_Plugin
 
                 try
                 {
-                   Thread t = new Thread(dosomething);
-                    t.Start();
                     MyDataBase.ToolProcess.Start();
                     
                 }
@@ -514,8 +499,13 @@ namespace ZalnoRia.CPROVER_Plugin
                     ". \nException message: " + exc.Message +
                         ". \nPlease make sure that everything is set accordingly, such as the path for " + toolpath + ".";
 
+                        File.Delete(temporary_result_file);
+                        MyDataBase.ToolProcess.Dispose();
+                        MyDataBase.ToolProcess = null;
                         return;
                 }
+                // Stderr is read while the tool runs, so a full stderr pipe cannot block it.
+                Task<string> err_text = MyDataBase.ToolProcess.StandardError.ReadToEndAsync();
               
 
                 // The approach used for the running process is to loop 
@@ -541,8 +531,12 @@ namespace ZalnoRia.CPROVER_Plugin
 
                 tool_output = tool_output.Replace("<></>", "");
 
-                StreamReader errreader = MyDataBase.ToolProcess.StandardError;
-                err_message = errreader.ReadToEnd();
+                err_message = err_text.Result;
+
+                // The shared slot is cleared so the next LaunchTool is not refused as already
+                // running.
+                MyDataBase.ToolProcess.Dispose();
+                MyDataBase.ToolProcess = null;
 
                 if ((err_message != "") && (err_message != null))
                 {
@@ -610,8 +604,8 @@ namespace ZalnoRia.CPROVER_Plugin
         }
 
         /// <summary>
-        /// Checks one claim by prefixing --claim to the options. An error shown here may already
-        /// have been shown by LaunchTool.
+        /// Checks one claim by prefixing --claim to the options. LaunchTool leaves its errors to
+        /// be shown here.
         /// </summary>
         public void CheckClaim(string claim_id, string file, string proc_name, string options)
         {
@@ -632,8 +626,8 @@ namespace ZalnoRia.CPROVER_Plugin
         }
 
         /// <summary>
-        /// Claims run one after another; each call blocks until its tool exits. Note that the abort
-        /// check in CheckClaim does not stop this loop.
+        /// Claims run one after another; each call blocks until its tool exits. An abort stops the
+        /// remaining claims.
         /// </summary>
         public void CheckMultipleClaims(List<string> claim_list,
             string file, string proc_name, string options)
@@ -643,6 +637,8 @@ namespace ZalnoRia.CPROVER_Plugin
             {
             	
                 CheckClaim(claim_id, file, proc_name, options);
+                if (process_aborted)
+                    break;
             }
         }
 

@@ -219,15 +219,15 @@ namespace TextMark
             var geometry = textViewLines.GetMarkerGeometry(span);
 
 
-            var geometry1 = new LineGeometry();
-            var geometry2 = new LineGeometry();
-            double h = textViewLines.GetMarkerGeometry(span).Bounds.Height;
-            geometry1.StartPoint = geometry.Bounds.TopRight;
-            geometry1.EndPoint = geometry.Bounds.TopLeft;
-            geometry2.StartPoint = geometry.Bounds.BottomRight;
-            geometry2.EndPoint = geometry.Bounds.BottomLeft;
             if (geometry != null)
             {
+                var geometry1 = new LineGeometry();
+                var geometry2 = new LineGeometry();
+                double h = textViewLines.GetMarkerGeometry(span).Bounds.Height;
+                geometry1.StartPoint = geometry.Bounds.TopRight;
+                geometry1.EndPoint = geometry.Bounds.TopLeft;
+                geometry2.StartPoint = geometry.Bounds.BottomRight;
+                geometry2.EndPoint = geometry.Bounds.BottomLeft;
                 // The first drawing is the bottom edge of the text bounds, which gives the
                 // underline. The second covers the whole bounds so the image keeps the full line
                 // height.
