@@ -144,12 +144,11 @@ namespace ZalnoRia.CPROVER_Plugin
                     return;
                 Statement st = new Statement();
                 st = (Statement)StmtGrid.Items[index];
-                // If the last call has no stored sub-trace, ExpandFunction returns without
-                // inserting rows and the same row is seen on the next pass. The loop ends only
-                // when the last row is not a call.
+                // The loop ends when no rows were added after the last row: it is not a call, or
+                // it is a call with no stored sub-trace to expand.
                 if (st.Function_call != "")
                     ExpandFunction(st, index);
-                else
+                if (StmtGrid.Items.Count - 1 == index)
                 {
                     best_effort = false;
                     StmtGrid.SelectedIndex = index;
@@ -250,9 +249,8 @@ namespace ZalnoRia.CPROVER_Plugin
             // store again all removed we will need it for re-expanding
             MyDataBase.ClaimCodeToFunctionToTrace[claim_code][t] = items_to_remove;
 
-            // If index is the last row, end_index stays index+1 and the count is 1. That is one
-            // past the end of the list, so RemoveRange throws.
-            source.RemoveRange(index + 1, end_index - index);
+            // Exactly the collected rows are removed; if index is the last row there are none.
+            source.RemoveRange(index + 1, items_to_remove.Count);
 
             StmtGrid.Items.Refresh();
             // Scroll to the selected Line

@@ -196,8 +196,11 @@ namespace ZalnoRia.CPROVER_Plugin
                 {
                     id = token.Item2;
                     rf = IdToRef[id];
-                    // A vector change with a single bit is stored on the signal itself, as with a
-                    // one-bit change. Otherwise the bits go to its one-bit parts by position.
+                    // A dump may leave out leading zeros, so the bits are padded on the left to the
+                    // signal's size. A one-bit signal then takes its bit itself, as with a one-bit
+                    // change; a wider one gives its bits to its one-bit parts by position.
+                    while (bits.Count < Signals[rf].Size)
+                        bits.Insert(0, 0);
                     if (bits.Count == 1)
                         Signals[rf].AddValueAtTime(bits[0],global_last_time_stamp);
                     else
@@ -340,6 +343,7 @@ namespace ZalnoRia.CPROVER_Plugin
                     var_change_start = true;
                 }
             }
+            stream.Close();
         }
 
         private void parse_line(string ln)

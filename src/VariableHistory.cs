@@ -29,9 +29,14 @@ namespace ZalnoRia.CPROVER_Plugin
             }
         }
 
+        /// <summary>
+        /// Each known variable goes back to its unknown value at step 0, as after the constructor.
+        /// </summary>
         public void Clear()
         {
             History.Clear();
+            foreach (string var in SetVars)
+                History[var] = new List<Tuple<int, string>> { new Tuple<int, string>(0, "?") };
         }
 
         public HashSet<string> GetVariables()
@@ -79,8 +84,6 @@ namespace ZalnoRia.CPROVER_Plugin
             Dictionary<string, string> d = new Dictionary<string, string>(); // var, val
             foreach (var var in SetVars)
             {
-                // After Clear, History is empty while SetVars still holds the variables, so this
-                // lookup throws.
                 List<Tuple<int, string>> items = new List<Tuple<int, string>>(History[var]);
                 items.Reverse();
                 bool val_found = false;

@@ -67,8 +67,7 @@ namespace ZalnoRia.CPROVER_Plugin
         {
 
             // Items are found by their x:Name, while the stored value is the display text. For
-            // HW-CBMC these differ ("HWCBMC" against "HW-CBMC"). DELTACHECK has no branch, so a
-            // stored "DELTACHECK" leaves the combo unselected.
+            // HW-CBMC these differ ("HWCBMC" against "HW-CBMC").
             if (MyDataBase.selected_checker == "CBMC")
             {
                 ComboBoxItem cbi = (ComboBoxItem)selected_checker.FindName("CBMC");
@@ -88,6 +87,12 @@ namespace ZalnoRia.CPROVER_Plugin
             else if (MyDataBase.selected_checker == "SATABS")
             {
                 ComboBoxItem cbi = (ComboBoxItem)selected_checker.FindName("SATABS");
+
+                selected_checker.SelectedItem = cbi;
+            }
+            else if (MyDataBase.selected_checker == "DELTACHECK")
+            {
+                ComboBoxItem cbi = (ComboBoxItem)selected_checker.FindName("DELTACHECK");
 
                 selected_checker.SelectedItem = cbi;
             }
@@ -192,9 +197,8 @@ namespace ZalnoRia.CPROVER_Plugin
         private void Window_Closed(object sender, EventArgs e)
         {
             {
-                // Both combo boxes are cast and read without a null check. If nothing is selected,
-                // for example when the stored checker or model checker string matches no branch in
-                // Window_Loaded, cc or cm is null and reading Content throws.
+                // Both combo boxes are read without a null check: Window_Loaded selects an item
+                // for every checker and model checker name that this window stores.
                 ComboBoxItem cc = (ComboBoxItem)selected_checker.SelectedItem;
                 MyDataBase.selected_checker = (string)cc.Content;
 
@@ -370,7 +374,7 @@ namespace ZalnoRia.CPROVER_Plugin
         /// <summary>
         /// Starts gtkwave.exe found by normal executable lookup, since no full path is given. It
         /// then blocks until the process closes its output streams, because both streams are read
-        /// to the end.
+        /// to the end, stderr on another thread so that neither pipe can fill up and block it.
         /// </summary>
         public static void LaunchGTKWave(String options)
         {
@@ -388,18 +392,20 @@ namespace ZalnoRia.CPROVER_Plugin
             }
             catch(Exception e)
             {
-                // The message is built but never shown, so a failed start returns silently.
                 error_message = "An exception has occured while trying to invoke gtkwave.exe. " +
                     "\nException message: " + e.Message + ". " +
                     "\nPlease make sure that everything is set accordingly, such as the path for gtkwave.exe.";
+                System.Windows.Forms.MessageBox.Show(error_message, MyDataBase.error_message_header,
+                    System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                p.Dispose();
                 return;
             }
-            // Standard output is read to the end before standard error. If the child fills the
-            // stderr pipe buffer while stdout is still open, both sides wait on each other.
             System.IO.StreamReader r = p.StandardOutput;
-            string result = r.ReadToEnd();
             System.IO.StreamReader error_stream = p.StandardError;
-            error_message = error_stream.ReadToEnd();
+            System.Threading.Tasks.Task<string> error_text = error_stream.ReadToEndAsync();
+            string result = r.ReadToEnd();
+            error_message = error_text.Result;
+            p.Dispose();
             // Any stderr text at all is shown as an error, even from a run that otherwise
             // succeeded.
             if (error_message != "" && error_message != null)
@@ -430,12 +436,12 @@ namespace ZalnoRia.CPROVER_Plugin
 
         /// <summary>
         /// Builds a Tcl script for GTKWave that loads the dump file, collects every facility name
-        /// and adds them all as signals. The path is inserted inside double quotes without
-        /// escaping, so a path containing a quote or Tcl special characters changes the script.
+        /// and adds them all as signals. The path is inserted inside double quotes with a
+        /// backslash before each character that Tcl substitutes there, so it is read as written.
         /// </summary>
         public static String GenerateDefaultScript(String file)
         {
-            String script = "gtkwave::loadFile \"" + file + "\"\n"
+            String script = "gtkwave::loadFile \"" + System.Text.RegularExpressions.Regex.Replace(file, @"[\\\[\]$""]", @"\$0") + "\"\n"
                 + "set sig_list [list]\n"
                 + "set nfacs [ gtkwave::getNumFacs ]\n"
                 + "for {set i 0} {$i < $nfacs } {incr i} {\n"
@@ -448,15 +454,12 @@ namespace ZalnoRia.CPROVER_Plugin
         }
 
         /// <summary>
-        /// An existing file is never overwritten. The first script written under this name is
-        /// reused for every later trace, so a changed dump-file path in a new script is not applied
-        /// while the old file remains; DisplayDumFileInGTKWave has it deleted when the session
-        /// ends. The file name is relative, so it resolves against the process's current directory.
+        /// An existing file is overwritten, so each trace gets a script for its own dump file;
+        /// DisplayDumFileInGTKWave has it deleted when the session ends. The file name is
+        /// relative, so it resolves against the process's current directory.
         /// </summary>
         public static void CreateScriptFile(string filename, String tobewritten)
         {
-            if (System.IO.File.Exists(filename))
-                return;
             System.IO.StreamWriter streamWriter = System.IO.File.CreateText(filename);
 
             streamWriter.WriteLine(tobewritten);

@@ -14,14 +14,14 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
         }
 
         [Fact]
-        public void ScriptFileIsWrittenOnceAndThenKept()
+        public void ScriptFileIsRewrittenForEachDump()
         {
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
             InterfaceToGTKWave.CreateScriptFile(file, "first");
             InterfaceToGTKWave.CreateScriptFile(file, "second");
 
-            Assert.Equal("first", File.ReadAllText(file).Trim());
+            Assert.Equal("second", File.ReadAllText(file).Trim());
             File.Delete(file);
         }
     }

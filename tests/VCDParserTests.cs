@@ -42,14 +42,16 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
         }
 
         [Fact]
-        public void OneBitVectorGoesToTheSignalAndSeveralBitsToItsParts()
+        public void VectorGoesToAOneBitSignalItselfAndIsPaddedWithZerosToTheParts()
         {
-            VCDParser parser = Parse("#3\nb1 #\n#4\nb11 #\n");
+            VCDParser parser = Parse("#3\nb1 !\nb1 #\n#4\nb11 #\n");
 
             Signal data = parser.Signals["data"];
-            Assert.Equal(1, data.values[3]);
+            Assert.Equal(1, parser.Signals["clk"].values[3]);
+            Assert.False(data.values.ContainsKey(3));
             Assert.False(data.values.ContainsKey(4));
-            Assert.False(data.signals[0].values.ContainsKey(3));
+            Assert.Equal(0, data.signals[0].values[3]);
+            Assert.Equal(1, data.signals[1].values[3]);
             Assert.Equal(1, data.signals[0].values[4]);
             Assert.Equal(1, data.signals[1].values[4]);
         }

@@ -36,5 +36,15 @@ namespace ZalnoRia.CPROVER_Plugin.Tests
             Assert.Equal("?", history.GetValForVarAtStep("z", 3));
             Assert.Throws<KeyNotFoundException>(() => history.GetValForVarAtStep("w", 3));
         }
+
+        [Fact]
+        public void ClearedHistoryReadsEveryKnownVariableAsUnknown()
+        {
+            VariableHistory history = History();
+            history.Clear();
+
+            Assert.Equal("?", history.GetStateAtStep(5)["x"]);
+            Assert.Equal("?", history.GetValForVarAtStep("y", 9));
+        }
     }
 }
