@@ -228,7 +228,7 @@ namespace ZalnoRia.CPROVER_Plugin
                 signal_available = true;
             }
 
-            int end_index = index + 1;
+            int end_index = index;
             List<Statement> items_to_remove = new List<Statement>();
 
             // Collected rows run from index+1 to end_index inclusive, the same range RemoveRange
@@ -249,8 +249,9 @@ namespace ZalnoRia.CPROVER_Plugin
             // store again all removed we will need it for re-expanding
             MyDataBase.ClaimCodeToFunctionToTrace[claim_code][t] = items_to_remove;
 
-            // Exactly the collected rows are removed; if index is the last row there are none.
-            source.RemoveRange(index + 1, items_to_remove.Count);
+            // If index is the last row, nothing is collected, end_index stays index and no row
+            // is removed.
+            source.RemoveRange(index + 1, end_index - index);
 
             StmtGrid.Items.Refresh();
             // Scroll to the selected Line
